@@ -120,5 +120,12 @@ namespace RedNetBusinessLayerLib
         public virtual extern void GetActiveMidiOpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNameTranslatorName);
         [DispId(36)]  // DISPID_BUSINESSLAYER_SETDYNAMICMODEPARAMETER
         public virtual extern void SetDynamicModeParameter([In, MarshalAs(UnmanagedType.BStr)] System.String ParameterName, [In] System.Int32 Value);
+        /// <summary>
+        /// The events of _IBusinessLayerEvents; the runtime serves them through the event provider.
+        /// </summary>
+        public virtual extern event _IBusinessLayerEvents_BusChangedEventHandler BusChanged;
+        public virtual extern event _IBusinessLayerEvents_RoutingChangedEventHandler RoutingChanged;
+        public virtual extern event _IBusinessLayerEvents_SampleRateMismatchEventHandler SampleRateMismatch;
+        public virtual extern event _IBusinessLayerEvents_MidiDeviceChangeEventHandler MidiDeviceChange;
     }
 }

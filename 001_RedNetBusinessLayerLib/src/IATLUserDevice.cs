@@ -58,5 +58,15 @@ namespace RedNetBusinessLayerLib
         /// </summary>
         [DispId(18)]  // DISPID_DEVICE_HASPARAMETER
         void HasParameter([In, MarshalAs(UnmanagedType.BStr)] System.String ParamName, [Out] out System.Int32 pExists);
+        /// <summary>
+        /// Nonzero when the device has any audio routing; the Rx and Tx calls narrow it to one
+        /// direction. New members take numbers after 18, leaving the gaps as they are.
+        /// </summary>
+        [DispId(19)]
+        void HasRouting([Out] out System.Int32 pHasRouting);
+        [DispId(20)]
+        void HasRxRoutings(ref System.Int32 pHasRxRoutings);
+        [DispId(21)]
+        void HasTxRoutings(ref System.Int32 pHasTxRoutings);
     }
 }

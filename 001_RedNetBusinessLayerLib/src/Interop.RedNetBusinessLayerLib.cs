@@ -244,5 +244,28 @@ namespace RedNetBusinessLayerLib
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [global::System.Runtime.InteropServices.DispIdAttribute(18)]
         public virtual extern void HasParameter([global::System.Runtime.InteropServices.InAttribute()] [global::System.Runtime.InteropServices.MarshalAsAttribute(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string ParamName, out int pExists);
+
+        [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        [global::System.Runtime.InteropServices.DispIdAttribute(19)]
+        public virtual extern void HasRouting(out int pHasRouting);
+
+        [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        [global::System.Runtime.InteropServices.DispIdAttribute(20)]
+        public virtual extern void HasRxRoutings(ref int pHasRxRoutings);
+
+        [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+        [global::System.Runtime.InteropServices.DispIdAttribute(21)]
+        public virtual extern void HasTxRoutings(ref int pHasTxRoutings);
+
+        /// <summary>
+        /// The events of _IATLUserDeviceEvents; the runtime serves them through the event provider.
+        /// </summary>
+        public virtual extern event _IATLUserDeviceEvents_DeviceStateChangedEventHandler DeviceStateChanged;
+
+        public virtual extern event _IATLUserDeviceEvents_RoutingStateChangedEventHandler RoutingStateChanged;
+
+        public virtual extern event _IATLUserDeviceEvents_FirmwareUpdateStatusEventHandler FirmwareUpdateStatus;
+
+        public virtual extern event _IATLUserDeviceEvents_DeviceSampleRateChangedEventHandler DeviceSampleRateChanged;
     }
 }

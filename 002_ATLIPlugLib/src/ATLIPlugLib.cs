@@ -165,6 +165,34 @@ namespace ATLIPlugLib {
         MethodCodeType=System.Runtime.CompilerServices.MethodCodeType.Runtime)]
         [System.Runtime.InteropServices.DispId(9)]
         public virtual extern void HideControlByName([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string ParamName, [System.Runtime.InteropServices.InAttribute()] int hide);
+
+        /// <summary>
+        /// The event of _IIPlugWrapEvents; the runtime serves it through the event provider.
+        /// </summary>
+        public virtual extern event _IIPlugWrapEvents_ParamRecievedEventHandler ParamRecieved;
+    }
+
+    /// <summary>
+    /// Coclass interface of IPlugWrapClass: the dual interface plus its event, under the GUID of
+    /// IIPlugWrap.
+    /// </summary>
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.Guid("2A348F27-B87C-431C-BDA0-A9B73EE43332")]
+    [System.Runtime.InteropServices.CoClass(typeof(IPlugWrapClass))]
+    public interface IPlugWrap : IIPlugWrap, _IIPlugWrapEvents_Event
+    {
+    }
+
+    /// <summary>
+    /// The .NET event of _IIPlugWrapEvents, served on an IPlugWrapClass by the event provider named
+    /// here.
+    /// </summary>
+    [System.Runtime.InteropServices.ComEventInterface(typeof(_IIPlugWrapEvents), typeof(_IIPlugWrapEvents_EventProvider))]
+    [System.Runtime.InteropServices.TypeLibType((short)16)]
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public interface _IIPlugWrapEvents_Event
+    {
+        event _IIPlugWrapEvents_ParamRecievedEventHandler ParamRecieved;
     }
 
     [System.Runtime.InteropServices.ComImport()]
