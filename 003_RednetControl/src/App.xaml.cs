@@ -15,7 +15,7 @@ namespace RednetControl
 	    /// <summary>
 	    /// Keep the unique string as all other code can use, and one day it will change
 	    /// </summary>
-        private const string Unique = "RednetControl-{D7705CE8-71C3-434e-89CD-3280312A9CEF}";
+        internal const string Unique = "RednetControl-{D7705CE8-71C3-434e-89CD-3280312A9CEF}";
 
 		/// <summary>
 		/// Allow single instance, run the application if there is not already one running, otherwise we have already "signalled"

@@ -149,6 +149,7 @@ namespace RednetControl
             ProgressDialog PD = _ProgressPanelUI.Parent as ProgressDialog;
 
             _ProgressPanelUI._StepFinished += new ProgressPanel.UpdateFinished(ProgressPanelUI__StepFinished);
+            bResult = true;
 
             if (PD != null)
                 PD.ShowDialog();
@@ -166,6 +167,10 @@ namespace RednetControl
             if (_FtpState.Status == FtpState.FtpStatus.Failed)
             {
                 MessageBox.Show("Ftp transfer to device failed:" + _FtpState.OperationException.ToString());
+
+                // Nothing is flashed; the next poll reports the update over, which ends the dialog.
+                _ContinueRemoteUpdate = false;
+                _ProgressPanelUI._ProgressDialogUpdate += new ProgressPanel.ProgressDialogUpdate(Progress__ProgressDialogUpdateRemote);
             }
             else
             {

@@ -26,7 +26,7 @@ namespace RednetControl
     /// </summary>
     public partial class HostWindow : RibbonWindow, IUserDeviceEnum
     {
-        private const string _PrefMasterParam = "PrefMaster";
+        internal const string _PrefMasterParam = "PrefMaster";
         private const string _HasWordClockParam = "HasWordClock";
         private const string _SyncSourceParam = "SyncSource";
         /// <summary>
@@ -77,6 +77,64 @@ namespace RednetControl
         public HostWindow()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The start: takes the command line switches, joins the business layer and the window's
+        /// handlers, and lets the layer start finding devices.
+        /// </summary>
+        private void On_Loaded(object sender, RoutedEventArgs e)
+        {
+            System.Collections.IDictionary startup = Application.Current.Properties;
+            DynamicDebug = startup.Contains("DynamicDebug");
+            ExposeLoopback = startup.Contains("ExposeLoopback");
+            ExposeGainDisplayOffset = startup.Contains("GainDisplayOffset");
+            ExposeFollowSampleRateSelector(startup.Contains("SRFollow"), startup.Contains("SRFollow"));
+            RibbonDebugTab.Visibility = DynamicDebug ? Visibility.Visible : Visibility.Collapsed;
+            _LogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/Logo.png"));
+
+            int vMajor, vMinor;
+            VersionString = BuildVersionString(out vMajor, out vMinor);
+
+            _UserBus.BusChanged += _UserBus_BusChanged;
+            _UserBus.RoutingChanged += _UserBus_RoutingChanged;
+            _UserBus.SampleRateMismatch += _UserBus_SampleRateMismatch;
+            _UserBus.MidiDeviceChange += _UserBus_MidiDeviceChange;
+            MaybeForceNetworkSelection();
+            _UserBus.CreateBus();
+
+            // The MIDI ports and conversions chosen last time, as the combo handlers stored them.
+            RestoreMidiSetting(_UserBus.SetActiveMidiIp, MidiInputDeviceName, "MIDI Ip Device");
+            RestoreMidiSetting(_UserBus.SetActiveMidiOp, MidiOutputDeviceName, "MIDI Op Device");
+            RestoreMidiSetting(_UserBus.SetMidiIpTranslator, MidiInputTranslatorName, "MIDI Ip translator");
+            RestoreMidiSetting(_UserBus.SetMidiOpTranslator, MidiOutputTranslatorName, "MIDI Op translator");
+            RebuildMidiDeviceMenus();
+            RebuildMidiTranslatorMenus();
+
+            _MainThreadIntervalTimer.Tick += _MainThreadIntervalTimer_FirstTick;
+            _MainThreadIntervalTimer.Start();
+            SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
+            DeviceContainerStack.LayoutUpdated += DeviceContainerStack_LayoutUpdated;
+            SizeChanged += DeviceWindow_SizeChanged;
+            _NewDeviceSeparator._DeviceDropEvent += (source, dropped, target) => DropDevice(dropped as DeviceControl, target);
+            UpdateSampleRateDisplay();
+
+            if (startup.Contains("StartupFileName"))
+            {
+                FileOpenCore((string)startup["StartupFileName"]);
+            }
+        }
+
+        void RestoreMidiSetting(Action<string> apply, string name, string what)
+        {
+            try
+            {
+                apply(name);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("RNC: failed to open {0} {1}{2}", what, name, ex.Message);
+            }
         }
 
         public bool DynamicDebug { get { return _dynamic_debug; } set { _dynamic_debug = value; } }
@@ -717,6 +775,110 @@ namespace RednetControl
             UIContainer.Clear();
         }
 
+        /// <summary>
+        /// Matches the stack to the devices the bus reports for the filter, one new DeviceControl a
+        /// device: those the user has arranged above the separator keep their order there, the
+        /// others stay below it with devices seen for the first time after them, and the logo ends
+        /// the stack. Returns whether the stack changed.
+        /// </summary>
+        bool RebuildContainerStack(StackPanel stack, eIBusinessLayerDeviceFilter_t filter, ScrollViewer scroller)
+        {
+            List<ATLUserDevice> devices = new List<ATLUserDevice>();
+            int num_of_devices = 0;
+            this._UserBus.GetDeviceCount(out num_of_devices, filter);
+
+            for (int i = 0; i < num_of_devices; ++i)
+            {
+                object device;
+                this._UserBus.GetDevice(i, out device, filter);
+
+                ATLUserDevice atl_device = device as ATLUserDevice;
+                if (null != atl_device)
+                {
+                    devices.Add(atl_device);
+                }
+            }
+
+            UIElement[] beforeChange = new UIElement[stack.Children.Count];
+            stack.Children.CopyTo(beforeChange, 0);
+            stack.Children.Clear();
+
+            // Each old control gives way to a new one for its device; a device that has dropped
+            // out is released with its control.
+            List<UIElement> arranged = new List<UIElement>();
+            List<UIElement> unarranged = new List<UIElement>();
+            List<UIElement> current = arranged;
+            StackPanel droppedOut = new StackPanel();
+
+            foreach (UIElement uie in beforeChange)
+            {
+                DeviceControl old = uie as DeviceControl;
+                if (uie == _NewDeviceSeparator)
+                {
+                    current = unarranged;
+                }
+                else if (null != old)
+                {
+                    old.Release();
+                    old.UserDevice.DeviceStateChanged -= AtlDevice_DeviceStateChanged;
+
+                    if (devices.Remove(old.UserDevice))
+                    {
+                        current.Add(MakeDeviceControl(old.UserDevice, scroller));
+                    }
+                    else
+                    {
+                        droppedOut.Children.Add(old);
+                    }
+                }
+            }
+
+            foreach (ATLUserDevice device in devices)
+            {
+                unarranged.Add(MakeDeviceControl(device, scroller));
+            }
+
+            ClearDeviceUIContainer(droppedOut.Children);
+
+            _NewDeviceSeparator.SetOrientation(stack.Orientation);
+            arranged.Add(_NewDeviceSeparator);
+            arranged.AddRange(unarranged);
+            arranged.Add(_LogoImage);
+
+            foreach (UIElement uie in arranged)
+            {
+                stack.Children.Add(uie);
+            }
+
+            bool change = RestoreDeviceStackState(beforeChange, stack);
+
+            if ((num_of_devices > 0) && (DeviceLoadingAnimationGrid.Visibility == Visibility.Visible))
+            {
+                ZapDeviceLoadingAnimation();
+                FadeIn();
+            }
+
+            return change;
+        }
+
+        DeviceControl MakeDeviceControl(ATLUserDevice device, ScrollViewer scroller)
+        {
+            DeviceControl devcon = new DeviceControl(device, scroller);
+
+            devcon.NameChangeEvent += Device_NameChangeEvent;
+            devcon.SampleRateChangedEvent += Device_SampleRateChangedEvent;
+            devcon.StateChangedEvent += DeviceUI_StateChangedEvent;
+            devcon.RefreshDevicesEvent += DeviceUI_RefreshDevicesEvent;
+            devcon.UpdateDoneEvent += DeviceUI_UpdateDoneEvent;
+            devcon._MouseWheelEvent += DeviceUI__MouseWheelEvent;
+            devcon._EditRoutingEvent += DeviceUI__EditRoutingEvent;
+            devcon._DeviceDeletedEvent += DeviceUI__DeviceDeletedEvent;
+            devcon._DropEvent += DeviceUI__DropEvent;
+            device.DeviceStateChanged += AtlDevice_DeviceStateChanged;
+
+            return devcon;
+        }
+
         void Handle_UserBus_BusChanged()
         {
             bool was_minimal = false;
@@ -1135,6 +1297,19 @@ namespace RednetControl
                 }
                 catch (Exception)
                 {
+                }
+            }
+
+            if (PlugDevicesDirty)
+            {
+                PlugDevicesDirty = false;
+                foreach (UIElement device_uie in DeviceContainerStack.Children)
+                {
+                    DeviceControl dc = device_uie as DeviceControl;
+                    if (null != dc)
+                    {
+                        dc.UpdatePluginParameters();
+                    }
                 }
             }
         }
@@ -2451,6 +2626,12 @@ namespace RednetControl
         {
             System.Console.WriteLine("------------ Visual hierarchy dump ( d = {0} --------------", this.DeviceContainerStack.Children.Count);
             System.Windows.Point origin = this.DeviceContainerGrid.PointToScreen(new System.Windows.Point(0.0, 0.0));
+            EnumVisual(this, 0, origin);
+        }
+
+        private void DumpVisualHierarchyButton_Click(object sender, RoutedEventArgs e)
+        {
+            DumpVisualHierarchy();
         }
     }
 }
