@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Microsoft.Shell;
 
 namespace RednetControl
 {
@@ -82,7 +83,10 @@ namespace RednetControl
                 MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
                 // Restarts through Windows Forms so the new adapter is picked up at startup.
+                // Only one instance may run: let go of ours, or the new one would hand over and end.
+                SingleInstance<App>.Cleanup();
                 System.Windows.Forms.Application.Restart();
+                Application.Current.Shutdown();
             }
         }
 

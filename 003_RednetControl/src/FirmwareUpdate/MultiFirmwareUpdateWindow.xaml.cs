@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -11,12 +12,13 @@ namespace RednetControl.FirmwareUpdate
 
     /// <summary>
     /// Updates the firmware of DevicesToUpdate one after another, each with the .dnt file in its
-    /// resource folder, then calls the done delegate and closes.
+    /// resource folder, then calls the done delegate and closes. The user cannot close it before.
     /// </summary>
     public partial class MultiFirmwareUpdateWindow : Window
     {
         private MultipleUpdateDoneDelegate _UpdateDone;
         private int _NextDevice = 0;
+        private bool _BatchEnded = false;
 
         public List<ATLUserDevice> DevicesToUpdate { get; set; }
 
@@ -61,7 +63,13 @@ namespace RednetControl.FirmwareUpdate
             }
 
             _UpdateDone();
+            _BatchEnded = true;
             Close();
+        }
+
+        void OnClosing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = !_BatchEnded;
         }
 
         void Panel_UpdateFinished(object sender)
