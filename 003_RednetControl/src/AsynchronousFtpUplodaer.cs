@@ -106,6 +106,7 @@ namespace RednetControl
         {
             FtpState state = (FtpState)ar.AsyncState;
             Stream requestStream = null;
+            FileStream stream = null;
             // End the asynchronous call to get the request stream.
             try
             {
@@ -113,9 +114,9 @@ namespace RednetControl
                 // Copy the file contents to the request stream.
                 const int bufferLength = 32768;
                 byte[] buffer = new byte[bufferLength];
-                int count = 0;
+                long count = 0;
                 int readBytes = 0;
-                FileStream stream = File.OpenRead(state.FileName);
+                stream = File.OpenRead(state.FileName);
                 long Length = stream.Length;
                 do
                 {
@@ -133,6 +134,10 @@ namespace RednetControl
             catch (Exception e)
             {
                 Console.WriteLine("Could not get the request stream.");
+                // Abort ends the connection, and with it the request stream.
+                if (stream != null)
+                    stream.Close();
+                state.Request.Abort();
                 state.OperationException = e;
                 state.Status = FtpState.FtpStatus.Failed;
                 state.OperationComplete.Set();

@@ -299,7 +299,7 @@ namespace RednetControl
 
         void DeviceMenu_Opened(object sender, RoutedEventArgs e)
         {
-            // A fresh toggle each time, as Execute keeps the value it wrote.
+            // A fresh toggle each time, for the device as it is now.
             _PrefMasterAction = new MenuAction() { ParameterName = HostWindow._PrefMasterParam, Value = -1, UserDevice = _UserDevice, UIDevice = this };
             _PrefMasterAction.UpdateMenuState(PrefMasterItem);
         }

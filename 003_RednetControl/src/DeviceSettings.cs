@@ -58,9 +58,9 @@ namespace RednetControl
                 if (_IPlugReady != null)
                     _IPlugReady(this);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                System.Windows.MessageBox.Show("Failed to show the device settings: " + e.Message);
             }
 
 

@@ -30,21 +30,21 @@ namespace RednetControl
                 return false;
             }
 
+            object NewDev = null;
             try
             {
-                object NewDev;
                 UserBus.GetDeviceByIp(IPAddress, out NewDev);
-                if (NewDev is RedNetBusinessLayerLib.ATLUserDevice)
-                {
-                    return DoFirmwareUpdateByIPAndDevice(Filename, IPAddress, NewDev as RedNetBusinessLayerLib.ATLUserDevice, ProgressDialog1.ProgressPanelUI);
-                }
             }
             catch
             {
-                MessageBox.Show("A device could not be found with the IP address provided");
-                return false;
             }
-            return true;
+            // Only the lookup is covered: an error in the update itself goes to the caller.
+            if (NewDev is RedNetBusinessLayerLib.ATLUserDevice)
+            {
+                return DoFirmwareUpdateByIPAndDevice(Filename, IPAddress, NewDev as RedNetBusinessLayerLib.ATLUserDevice, ProgressDialog1.ProgressPanelUI);
+            }
+            MessageBox.Show("A device could not be found with the IP address provided");
+            return false;
             
         }
 
@@ -110,7 +110,7 @@ namespace RednetControl
             switch ((eAudinateUpgradeStatus)(Status))
             {
                 case eAudinateUpgradeStatus.CONMON_AUDINATE_UPGRADE_START:
-                    _RemoteUpdateStatus = "Firmware update in progress";
+                    _RemoteUpdateStatus = "Firmware update in progress on " + DeviceName;
                     break;
                 case eAudinateUpgradeStatus.CONMON_AUDINATE_UPGRADE_END_SUCCESS:
                     if (_ProgressPanelUI.Parent is ProgressDialog)
@@ -126,10 +126,9 @@ namespace RednetControl
                     _ContinueRemoteUpdate = false;
                     break;
                 case eAudinateUpgradeStatus.CONMON_AUDINATE_UPGRADE_FLASH_START:
-                    _RemoteUpdateStatus = "Writing firmware update to flash";
+                    _RemoteUpdateStatus = "Writing firmware update to flash on " + DeviceName;
                     break;
             }
-            _RemoteUpdateStatus += " on " + DeviceName;
         }
 
         private bool CopyFtpFile(string Filename, string IPAddress)

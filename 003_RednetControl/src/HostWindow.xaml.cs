@@ -163,8 +163,6 @@ namespace RednetControl
                     this.SRFollowDawButton.Visibility = System.Windows.Visibility.Hidden;
                     SampleRateFollowsDaw = false;
                 }
-            
-            SampleRateFollowsDaw = initialState;
         }
 
         private void OnMultipleFirmwareUpdone()
@@ -1834,6 +1832,12 @@ namespace RednetControl
             {
                 string error_message;
                 _UserBus.Save(_CurrentFilePath, out error_message);
+
+                // A null or empty error message means the save worked.
+                if (!String.IsNullOrEmpty(error_message))
+                {
+                    MessageBox.Show(error_message, "A problem occured saving the file");
+                }
             }
             catch
             {
@@ -1865,9 +1869,17 @@ namespace RednetControl
                     try
                     {
                         _UserBus.Save(read, out error_message);
-                        // The path and caption change only if Save did not throw.
-                        _CurrentFilePath = read;
-                        UpdateWindowCaption();
+                        // The path and caption change only if Save did not throw or report an
+                        // error message.
+                        if (!String.IsNullOrEmpty(error_message))
+                        {
+                            MessageBox.Show(error_message, "A problem occured saving the file");
+                        }
+                        else
+                        {
+                            _CurrentFilePath = read;
+                            UpdateWindowCaption();
+                        }
                     }
                     catch
                     {

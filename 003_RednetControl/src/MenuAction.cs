@@ -104,13 +104,15 @@ namespace RednetControl
         {
             if (_UserDevice == null) { return; }
             string devname = "";
+            // Toggle mode keeps its negative Value, so each run toggles again.
+            double value = _Value;
             try
             {
                 // Toggle mode reads the current value first. A positive reading is switched to 0,
                 // and zero or negative to 1. This read is also the only place devname is filled.
                 if (_Value < 0)
                 {
-                    _UserDevice.GetParameter(_ParameterName, out _Value, out devname);
+                    _UserDevice.GetParameter(_ParameterName, out value, out devname);
 
                     //////////////////////////
                     // Default to positive setting
@@ -118,17 +120,17 @@ namespace RednetControl
                     // If negative, go positive
                     // if positive, go off
                     //////////////////////////
-                    if (_Value > 0)
+                    if (value > 0)
                     {
-                        _Value = 0;
+                        value = 0;
                     }
                     else
                     {
-                        _Value = 1;//Global Mute is Now Positive
+                        value = 1;//Global Mute is Now Positive
                     }
 
                 }
-                _UserDevice.SetParameter(0, _Value, devname, _ParameterName);
+                _UserDevice.SetParameter(0, value, devname, _ParameterName);
                 // The second parameter goes to the same device name and is written only when its
                 // name is set.
                 if (_AltParameterName != null)
@@ -138,6 +140,7 @@ namespace RednetControl
             }
             catch
             {
+                MessageBox.Show("Failed to set " + _ParameterName + " on the device");
             }
         }
 

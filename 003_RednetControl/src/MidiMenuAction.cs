@@ -11,7 +11,7 @@ namespace RednetControl
 
         /// <summary>
         /// Always writes the fixed Value. There is no toggle mode and AltParameterName is not
-        /// written. Exceptions are ignored.
+        /// written. A failed write is reported to the user.
         /// </summary>
         internal override void Execute()
         {
@@ -23,6 +23,7 @@ namespace RednetControl
             }
             catch
             {
+                System.Windows.MessageBox.Show("Failed to set " + ParameterName + " on the device");
             }
         }
     }
