@@ -22,10 +22,9 @@ namespace ATLIPlugLib {
         /// ParamName; with no subscriber the event is dropped silently rather than failing back
         /// into the native caller.
         /// </summary>
-        public void ParamRecieved(int a,double b,string c,string d) {
+        public void ParamRecieved(int idx, double value, string sValue, string ParamName) {
             if (m_ParamRecievedDelegate != null) {
-                m_ParamRecievedDelegate.Invoke(a, b, c, d);
-                return;
+                m_ParamRecievedDelegate(idx, value, sValue, ParamName);
             }
         }
         

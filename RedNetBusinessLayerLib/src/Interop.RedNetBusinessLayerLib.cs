@@ -47,11 +47,11 @@ namespace RedNetBusinessLayerLib
         /// The integer status is passed to the handler unchanged; this sink neither reads nor
         /// checks its value.
         /// </summary>
-        public void FirmwareUpdateStatus(int a)
+        public void FirmwareUpdateStatus(int Status)
         {
             if ((this.m_FirmwareUpdateStatusDelegate != null))
             {
-                this.m_FirmwareUpdateStatusDelegate(a);
+                this.m_FirmwareUpdateStatusDelegate(Status);
             }
         }
 
@@ -108,27 +108,27 @@ namespace RedNetBusinessLayerLib
         /// delegate between them the call can throw; copy the field to a local first if handlers
         /// are detached while events can still arrive.
         /// </summary>
-        public void RoutingChanged(int a)
+        public void RoutingChanged(int flags)
         {
             if ((this.m_RoutingChangedDelegate != null))
             {
-                this.m_RoutingChangedDelegate(a);
+                this.m_RoutingChangedDelegate(flags);
             }
         }
 
-        public void SampleRateMismatch(int a)
+        public void SampleRateMismatch(int bMismatch)
         {
             if ((this.m_SampleRateMismatchDelegate != null))
             {
-                this.m_SampleRateMismatchDelegate(a);
+                this.m_SampleRateMismatchDelegate(bMismatch);
             }
         }
 
-        public void MidiDeviceChange(int a)
+        public void MidiDeviceChange(int bMismatch)
         {
             if ((this.m_MidiDeviceChangeDelegate != null))
             {
-                this.m_MidiDeviceChangeDelegate(a);
+                this.m_MidiDeviceChangeDelegate(bMismatch);
             }
         }
 

@@ -20,9 +20,9 @@ namespace RednetControl
         internal bool DoFirmwareUpdateByIP(string Filename, string IPAddress, RedNetBusinessLayerLib.BusinessLayer UserBus)
         {
 
-            ProgressDialog ProgressDialog1 = new ProgressDialog();
-            ProgressDialog1.Owner = Application.Current.MainWindow;
-            ProgressDialog1.Title = "Update Firmware";
+            ProgressDialog progressDialog = new ProgressDialog();
+            progressDialog.Owner = Application.Current.MainWindow;
+            progressDialog.Title = "Update Firmware";
 
             if (!IsValidIP(IPAddress))
             {
@@ -41,7 +41,7 @@ namespace RednetControl
             // Only the lookup is covered: an error in the update itself goes to the caller.
             if (NewDev is RedNetBusinessLayerLib.ATLUserDevice)
             {
-                return DoFirmwareUpdateByIPAndDevice(Filename, IPAddress, NewDev as RedNetBusinessLayerLib.ATLUserDevice, ProgressDialog1.ProgressPanelUI);
+                return DoFirmwareUpdateByIPAndDevice(Filename, IPAddress, NewDev as RedNetBusinessLayerLib.ATLUserDevice, progressDialog.ProgressPanelUI);
             }
             MessageBox.Show("A device could not be found with the IP address provided");
             return false;
@@ -52,11 +52,11 @@ namespace RednetControl
 
         public bool DoFirmwareUpdate(string Filename, RedNetBusinessLayerLib.ATLUserDevice UserDevice, DeviceControl.FirmwareUpdateDoneHandler OnUpdateDone)
         {
-            ProgressDialog ProgressDialog1 = new ProgressDialog();
-            ProgressDialog1.Owner = Application.Current.MainWindow;
-            ProgressDialog1.Title = "Update Firmware";
+            ProgressDialog progressDialog = new ProgressDialog();
+            progressDialog.Owner = Application.Current.MainWindow;
+            progressDialog.Title = "Update Firmware";
             _FirmwareUpdateDoneCallback = OnUpdateDone;
-            return DoFirmwareUpdate(Filename, UserDevice, ProgressDialog1.ProgressPanelUI);
+            return DoFirmwareUpdate(Filename, UserDevice, progressDialog.ProgressPanelUI);
         }
 
         public bool DoFirmwareUpdate(string Filename, RedNetBusinessLayerLib.ATLUserDevice UserDevice, ProgressPanel ProgressPanelUI)

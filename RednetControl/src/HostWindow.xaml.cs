@@ -313,7 +313,7 @@ namespace RednetControl
         }
 
 
-        private void RunDanteContoller()
+        private void RunDanteController()
         {
             String dante_controller_path;
             // A 64-bit process, or a 32-bit one under WOW64 (where PROCESSOR_ARCHITEW6432 is set),
@@ -1464,7 +1464,7 @@ namespace RednetControl
 
         void DeviceUI__EditRoutingEvent(object sender)
         {
-            this.RunDanteContoller();
+            this.RunDanteController();
         }
 
         void ZapDeviceLoadingAnimation()
@@ -1731,11 +1731,11 @@ namespace RednetControl
 
             try
             {
-                Point prompPointOnScreen = _NewDeviceSeparator.SeparatorLine.PointToScreen(new Point(0.0, 0.0));
+                Point promptPointOnScreen = _NewDeviceSeparator.SeparatorLine.PointToScreen(new Point(0.0, 0.0));
                 Point pointOfWindowOnScreen = this.DeviceContainerStack.PointToScreen(new Point(0.0, 0.0));
                 Point pointofHostOnScreen = this.PointToScreen(new Point(0.0, 0.0));
 
-                double gradientLocOrigin = prompPointOnScreen.Y - pointOfWindowOnScreen.Y + 8;
+                double gradientLocOrigin = promptPointOnScreen.Y - pointOfWindowOnScreen.Y + 8;
 
                 if (this.ActualHeight > 0)
                 {
@@ -1864,11 +1864,11 @@ namespace RednetControl
                 // Save document 
                 if (_UserBus != null)
                 {
-                    string read = dlg.FileName;
+                    string filename = dlg.FileName;
                     string error_message = "";
                     try
                     {
-                        _UserBus.Save(read, out error_message);
+                        _UserBus.Save(filename, out error_message);
                         // The path and caption change only if Save did not throw or report an
                         // error message.
                         if (!String.IsNullOrEmpty(error_message))
@@ -1877,13 +1877,13 @@ namespace RednetControl
                         }
                         else
                         {
-                            _CurrentFilePath = read;
+                            _CurrentFilePath = filename;
                             UpdateWindowCaption();
                         }
                     }
                     catch
                     {
-                        MessageBox.Show("Failed to save file " + read);
+                        MessageBox.Show("Failed to save file " + filename);
                     }
                 }
             }
@@ -2052,7 +2052,7 @@ namespace RednetControl
         }
 
 
-        private void CommandBindingFileOperaton_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        private void CommandBindingFileOperation_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // e.CanExecute stays at its default of false, so these commands are disabled without a
             // business layer or with no devices. The firmware upgrade command shares this rule.
@@ -2075,7 +2075,7 @@ namespace RednetControl
             OpenFileMenu_Click(sender, e);
         }
 
-        private void CommandBindingCloseOperaton_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        private void CommandBindingCloseOperation_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // close should close on modal dialogs regardless.
             e.CanExecute = true;
