@@ -7,7 +7,6 @@ namespace RedNetBusinessLayerLib
     public enum eIBusinessLayerDeviceFilter_t
     {
         AllDevices = 0,
-        eDeviceFilter_ShowAll = AllDevices,
         HostDevices = 2,
         IODevices = 1
     }

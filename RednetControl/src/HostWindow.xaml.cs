@@ -884,7 +884,7 @@ namespace RednetControl
             // RebuildContainerStack and RestoreDeviceStackState work together to match the
             // user interface to the known existing devices - removing/adding UI items as necessary
             //
-            was_minimal = RebuildContainerStack(this.DeviceContainerStack, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll, this.DeviceScroller);
+            was_minimal = RebuildContainerStack(this.DeviceContainerStack, eIBusinessLayerDeviceFilter_t.AllDevices, this.DeviceScroller);
 
             // Makes WPF re-run CanExecute, because the file and firmware commands are only enabled
             // while the bus reports at least one device.
@@ -918,12 +918,12 @@ namespace RednetControl
         void CheckForSafeMode()
         {
             int num_of_devices = 0;
-            this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+            this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.AllDevices);
 
             for (int i = 0; i < num_of_devices; ++i)
             {
                 object device;
-                this._UserBus.GetDevice(i, out device, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                this._UserBus.GetDevice(i, out device, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                 ATLUserDevice atl_device = device as ATLUserDevice;
                 if (null != atl_device)
@@ -986,12 +986,12 @@ namespace RednetControl
             // renamed. A clash renames with null; otherwise the new name is applied.
             string newName = name.ToLower();
             int num_of_devices = 0;
-            this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+            this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.AllDevices);
 
             for (int i = 0; i < num_of_devices; ++i)
             {
                 object device;
-                this._UserBus.GetDevice(i, out device, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                this._UserBus.GetDevice(i, out device, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                 ATLUserDevice atl_device = device as ATLUserDevice;
                 if (null != atl_device)
@@ -1059,14 +1059,14 @@ namespace RednetControl
                     Refsamplerate = System.Convert.ToInt32(value);
 
                     int num_of_devices = 0;
-                    this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                    this._UserBus.GetDeviceCount(out num_of_devices, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                     bool has_high_rate_routings = false;
 
                     for (int i = 0; i < num_of_devices; i++)
                     {
                         object dev;
-                        this._UserBus.GetDevice(i, out dev, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                        this._UserBus.GetDevice(i, out dev, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                         ATLUserDevice atl_device = dev as ATLUserDevice;
                         // only RedNet Devices
@@ -1183,7 +1183,7 @@ namespace RednetControl
                 // The flag is cleared before looking, so one mismatch report leads to at most one
                 // check, even when the devices turn out to agree.
                 _SampleRateMismatchDetected = false;
-                eIBusinessLayerDeviceFilter_t filter = eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll;
+                eIBusinessLayerDeviceFilter_t filter = eIBusinessLayerDeviceFilter_t.AllDevices;
 
                 int num_of_devices;
                 _UserBus.GetDeviceCount(out num_of_devices, filter);
@@ -1382,12 +1382,12 @@ namespace RednetControl
             int total_num_dual_update_devices;
             total_num_fw_update_devices = 0;
             total_num_dual_update_devices = 0;
-            this._UserBus.GetDeviceCount(out total_num_devices, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+            this._UserBus.GetDeviceCount(out total_num_devices, eIBusinessLayerDeviceFilter_t.AllDevices);
 
             for (int i = 0; i < total_num_devices; i++)
             {
                 object dev;
-                this._UserBus.GetDevice(i, out dev, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                this._UserBus.GetDevice(i, out dev, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                 ATLUserDevice atl_device = dev as ATLUserDevice;
                 if (null != atl_device)
@@ -2062,7 +2062,7 @@ namespace RednetControl
             }
 
             int DeviceCount = 0;
-            this._UserBus.GetDeviceCount(out DeviceCount, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+            this._UserBus.GetDeviceCount(out DeviceCount, eIBusinessLayerDeviceFilter_t.AllDevices);
 
             if (DeviceCount > 0)
             {
@@ -2314,14 +2314,14 @@ namespace RednetControl
             int DeviceCount = 0;
             List<ATLUserDevice> UpdateDeviceList = new List<ATLUserDevice>();
 
-            this._UserBus.GetDeviceCount(out DeviceCount, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+            this._UserBus.GetDeviceCount(out DeviceCount, eIBusinessLayerDeviceFilter_t.AllDevices);
             for (int i = 0; i < DeviceCount; i++)
             {
                 object obj;
                 ATLUserDevice device;
 
                 // Get each device
-                this._UserBus.GetDevice(i, out obj, eIBusinessLayerDeviceFilter_t.eDeviceFilter_ShowAll);
+                this._UserBus.GetDevice(i, out obj, eIBusinessLayerDeviceFilter_t.AllDevices);
 
                 device = obj as ATLUserDevice;
 
