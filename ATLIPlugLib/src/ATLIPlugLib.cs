@@ -44,7 +44,7 @@ namespace ATLIPlugLib {
     /// </summary>
     [System.Runtime.InteropServices.ComImport()]
     [System.Runtime.InteropServices.Guid("2A348F27-B87C-431C-BDA0-A9B73EE43332")]
-    [System.Runtime.InteropServices.TypeLibType((short)4288)]
+    [System.Runtime.InteropServices.TypeLibType(System.Runtime.InteropServices.TypeLibTypeFlags.FDual | System.Runtime.InteropServices.TypeLibTypeFlags.FNonExtensible | System.Runtime.InteropServices.TypeLibTypeFlags.FDispatchable)]
     public interface IIPlugWrap
     {
 
@@ -104,8 +104,8 @@ namespace ATLIPlugLib {
     }
 
     [System.Runtime.InteropServices.ComImport()]
-    [System.Runtime.InteropServices.TypeLibType((short)2)]
-    [System.Runtime.InteropServices.ClassInterface((short)0)]
+    [System.Runtime.InteropServices.TypeLibType(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
+    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.Guid("EF663621-4648-4928-8C04-AF0C9D2651CE")]
     [System.Runtime.InteropServices.ComSourceInterfaces("ATLIPlugLib._IIPlugWrapEvents\0\0")]
     public class IPlugWrapClass : IIPlugWrap, IPlugWrap, _IIPlugWrapEvents_Event
@@ -187,7 +187,7 @@ namespace ATLIPlugLib {
     /// here.
     /// </summary>
     [System.Runtime.InteropServices.ComEventInterface(typeof(_IIPlugWrapEvents), typeof(_IIPlugWrapEvents_EventProvider))]
-    [System.Runtime.InteropServices.TypeLibType((short)16)]
+    [System.Runtime.InteropServices.TypeLibType(System.Runtime.InteropServices.TypeLibTypeFlags.FHidden)]
     [System.Runtime.InteropServices.ComVisible(false)]
     public interface _IIPlugWrapEvents_Event
     {
@@ -195,9 +195,9 @@ namespace ATLIPlugLib {
     }
 
     [System.Runtime.InteropServices.ComImport()]
-    [System.Runtime.InteropServices.TypeLibType((short)4096)]
+    [System.Runtime.InteropServices.TypeLibType(System.Runtime.InteropServices.TypeLibTypeFlags.FDispatchable)]
     [System.Runtime.InteropServices.Guid("C6DDD789-F2BF-413F-88C1-2DF5D872C64A")]
-    [System.Runtime.InteropServices.InterfaceType((short)2)]
+    [System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IIPlugWrapEvents
     {
 
