@@ -26,7 +26,7 @@ namespace ATLIPlugLib {
         void Finalize() {
             Monitor.Enter(this);
             try {
-                if ((this.m_ConnectionPoint != null)) {
+                if (this.m_ConnectionPoint != null) {
                     foreach (_IIPlugWrapEvents_SinkHelper sinkHelper in this.m_aEventSinkHelpers) {
                         try {
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);

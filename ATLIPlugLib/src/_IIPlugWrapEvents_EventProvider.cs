@@ -16,25 +16,9 @@ namespace ATLIPlugLib {
         
         private void Init() {
             IConnectionPoint pCP = null;
-            Guid tmp = new Guid(new byte[] {
-                        137,
-                        215,
-                        221,
-                        198,
-                        191,
-                        242,
-                        63,
-                        65,
-                        136,
-                        193,
-                        45,
-                        245,
-                        216,
-                        114,
-                        198,
-                        74});
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pCP);
-            this.m_ConnectionPoint = ((IConnectionPoint)(pCP));
+            Guid guid = typeof(_IIPlugWrapEvents).GUID;
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out pCP);
+            this.m_ConnectionPoint = pCP;
             this.m_aEventSinkHelpers = new ArrayList();
         }
         
@@ -42,7 +26,7 @@ namespace ATLIPlugLib {
             Monitor.Enter(this);
             try {
                 // The connection point is looked up lazily on the first subscription.
-                if ((this.m_ConnectionPoint == null)) {
+                if (this.m_ConnectionPoint == null) {
                     this.Init();
                 }
                 _IIPlugWrapEvents_SinkHelper sinkHelper = new _IIPlugWrapEvents_SinkHelper();
@@ -64,21 +48,21 @@ namespace ATLIPlugLib {
             try {
                 // This is null before the first add and after the last remove. In that state,
                 // remove does nothing.
-                if ((this.m_aEventSinkHelpers != null)) {
+                if (this.m_aEventSinkHelpers != null) {
                     int helperCount = this.m_aEventSinkHelpers.Count;
-                    for (int i = 0; (i < helperCount); i = (i + 1)) {
-                        _IIPlugWrapEvents_SinkHelper sinkHelper = ((_IIPlugWrapEvents_SinkHelper)(this.m_aEventSinkHelpers[i]));
+                    for (int i = 0; i < helperCount; i++) {
+                        _IIPlugWrapEvents_SinkHelper sinkHelper = (_IIPlugWrapEvents_SinkHelper)this.m_aEventSinkHelpers[i];
                         // Only the first matching sink is removed per call. A handler added twice
                         // needs two removes. Delegate Equals matches both the target and the
                         // method.
-                        if (((sinkHelper.m_ParamRecievedDelegate != null) 
-                                    && sinkHelper.m_ParamRecievedDelegate.Equals(handler))) {
+                        if ((sinkHelper.m_ParamRecievedDelegate != null) 
+                                    && sinkHelper.m_ParamRecievedDelegate.Equals(handler)) {
                             this.m_aEventSinkHelpers.RemoveAt(i);
                             this.m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
                             // helperCount was read before RemoveAt, so a count of 1 means the list
                             // is now empty. The connection point is released and the fields are
                             // cleared, so the next add runs Init again.
-                            if ((helperCount == 1)) {
+                            if (helperCount == 1) {
                                 Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                 this.m_ConnectionPoint = null;
                                 this.m_aEventSinkHelpers = null;
@@ -97,7 +81,7 @@ namespace ATLIPlugLib {
         /// This throws InvalidCastException if the container is not an IConnectionPointContainer.
         /// </summary>
         public _IIPlugWrapEvents_EventProvider(object container) {
-            this.m_ConnectionPointContainer = ((IConnectionPointContainer)(container));
+            this.m_ConnectionPointContainer = (IConnectionPointContainer)container;
         }
         
         public void Dispose() {

@@ -29,7 +29,7 @@ namespace RedNetBusinessLayerLib
         /// </summary>
         public void DeviceStateChanged()
         {
-            if ((this.m_DeviceStateChangedDelegate != null))
+            if (this.m_DeviceStateChangedDelegate != null)
             {
                 this.m_DeviceStateChangedDelegate();
             }
@@ -37,7 +37,7 @@ namespace RedNetBusinessLayerLib
 
         public void RoutingStateChanged()
         {
-            if ((this.m_RoutingStateChangedDelegate != null))
+            if (this.m_RoutingStateChangedDelegate != null)
             {
                 this.m_RoutingStateChangedDelegate();
             }
@@ -49,7 +49,7 @@ namespace RedNetBusinessLayerLib
         /// </summary>
         public void FirmwareUpdateStatus(int Status)
         {
-            if ((this.m_FirmwareUpdateStatusDelegate != null))
+            if (this.m_FirmwareUpdateStatusDelegate != null)
             {
                 this.m_FirmwareUpdateStatusDelegate(Status);
             }
@@ -57,7 +57,7 @@ namespace RedNetBusinessLayerLib
 
         public void DeviceSampleRateChanged()
         {
-            if ((this.m_DeviceSampleRateChangedDelegate != null))
+            if (this.m_DeviceSampleRateChangedDelegate != null)
             {
                 this.m_DeviceSampleRateChangedDelegate();
             }
@@ -97,7 +97,7 @@ namespace RedNetBusinessLayerLib
 
         public void BusChanged()
         {
-            if ((this.m_BusChangedDelegate != null))
+            if (this.m_BusChangedDelegate != null)
             {
                 this.m_BusChangedDelegate();
             }
@@ -110,7 +110,7 @@ namespace RedNetBusinessLayerLib
         /// </summary>
         public void RoutingChanged(int flags)
         {
-            if ((this.m_RoutingChangedDelegate != null))
+            if (this.m_RoutingChangedDelegate != null)
             {
                 this.m_RoutingChangedDelegate(flags);
             }
@@ -118,7 +118,7 @@ namespace RedNetBusinessLayerLib
 
         public void SampleRateMismatch(int bMismatch)
         {
-            if ((this.m_SampleRateMismatchDelegate != null))
+            if (this.m_SampleRateMismatchDelegate != null)
             {
                 this.m_SampleRateMismatchDelegate(bMismatch);
             }
@@ -126,7 +126,7 @@ namespace RedNetBusinessLayerLib
 
         public void MidiDeviceChange(int bMismatch)
         {
-            if ((this.m_MidiDeviceChangeDelegate != null))
+            if (this.m_MidiDeviceChangeDelegate != null)
             {
                 this.m_MidiDeviceChangeDelegate(bMismatch);
             }

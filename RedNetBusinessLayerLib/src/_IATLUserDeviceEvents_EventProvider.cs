@@ -22,18 +22,17 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 	IConnectionPoint pCP = null;
 
 		// Identifier of the event interface whose connection point is requested.
-		Guid guid = new Guid(new byte[] {0xDE, 0x61, 0xCC, 0x45, 0x19, 0x69, 0x2D, 0x43, 0xB7, 0x86, 0x8B, 0x69, 0xED, 0x02, 0x3C, 0xBC});
+		Guid guid = typeof(_IATLUserDeviceEvents).GUID;
 		m_ConnectionPointContainer.FindConnectionPoint(ref guid, out pCP);
-		m_ConnectionPoint = (IConnectionPoint) pCP;
+		m_ConnectionPoint = pCP;
 		m_aEventSinkHelpers = new ArrayList();
 	}
 
-		public new  event _IATLUserDeviceEvents_DeviceStateChangedEventHandler DeviceStateChanged
+		public event _IATLUserDeviceEvents_DeviceStateChangedEventHandler DeviceStateChanged
 		{
 			add 
 			{
 			_IATLUserDeviceEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				// Every accessor of every event locks this object, since all events share one
 				// connection point and one sink list.
@@ -46,8 +45,7 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 					// Each subscription gets its own helper and Advise call, so a handler added
 					// twice needs two removes.
 					eventSinkHelper = new _IATLUserDeviceEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					// Unadvise identifies this sink only by the cookie Advise returned.
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_DeviceStateChangedDelegate = value;
@@ -107,12 +105,11 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 			}
 		}
 
-		public new  event _IATLUserDeviceEvents_RoutingStateChangedEventHandler RoutingStateChanged
+		public event _IATLUserDeviceEvents_RoutingStateChangedEventHandler RoutingStateChanged
 		{
 			add 
 			{
 			_IATLUserDeviceEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -121,8 +118,7 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 						Init();
 
 					eventSinkHelper = new _IATLUserDeviceEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_RoutingStateChangedDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -172,12 +168,11 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 			}
 		}
 
-		public new  event _IATLUserDeviceEvents_FirmwareUpdateStatusEventHandler FirmwareUpdateStatus
+		public event _IATLUserDeviceEvents_FirmwareUpdateStatusEventHandler FirmwareUpdateStatus
 		{
 			add 
 			{
 			_IATLUserDeviceEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -186,8 +181,7 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 						Init();
 
 					eventSinkHelper = new _IATLUserDeviceEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_FirmwareUpdateStatusDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -237,12 +231,11 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 			}
 		}
 
-		public new  event _IATLUserDeviceEvents_DeviceSampleRateChangedEventHandler DeviceSampleRateChanged
+		public event _IATLUserDeviceEvents_DeviceSampleRateChangedEventHandler DeviceSampleRateChanged
 		{
 			add 
 			{
 			_IATLUserDeviceEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -251,8 +244,7 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 						Init();
 
 					eventSinkHelper = new _IATLUserDeviceEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_DeviceSampleRateChangedDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -315,7 +307,7 @@ internal sealed partial class _IATLUserDeviceEvents_EventProvider : _IATLUserDev
 		/// <summary>
 		/// Runs finalization now and keeps the GC from running it a second time.
 		/// </summary>
-		public new void Dispose()
+		public void Dispose()
 		{
 			this.Finalize( );
 		 System.GC.SuppressFinalize( this );

@@ -22,18 +22,17 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 	IConnectionPoint pCP = null;
 
 		// Identifier of the event interface whose connection point this provider uses.
-		Guid guid = new Guid(new byte[] {0x7F, 0x05, 0xA5, 0x9B, 0xF3, 0x81, 0xF0, 0x42, 0xB1, 0xC6, 0x0E, 0x95, 0xE6, 0x51, 0x17, 0x80});
+		Guid guid = typeof(_IBusinessLayerEvents).GUID;
 		m_ConnectionPointContainer.FindConnectionPoint(ref guid, out pCP);
-		m_ConnectionPoint = (IConnectionPoint) pCP;
+		m_ConnectionPoint = pCP;
 		m_aEventSinkHelpers = new ArrayList();
 	}
 
-		public new  event _IBusinessLayerEvents_BusChangedEventHandler BusChanged
+		public event _IBusinessLayerEvents_BusChangedEventHandler BusChanged
 		{
 			add 
 			{
 			_IBusinessLayerEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				// One lock covers all four events because they share the same connection point and
 				// sink list.
@@ -46,8 +45,7 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 					// A new helper and a separate Advise for every add, so subscribing one handler
 					// twice delivers it twice until removed twice.
 					eventSinkHelper = new _IBusinessLayerEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					// The cookie is kept because Unadvise accepts nothing else to identify this
 					// sink.
 					eventSinkHelper.m_dwCookie = nCookie;
@@ -109,12 +107,11 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 			}
 		}
 
-		public new  event _IBusinessLayerEvents_RoutingChangedEventHandler RoutingChanged
+		public event _IBusinessLayerEvents_RoutingChangedEventHandler RoutingChanged
 		{
 			add 
 			{
 			_IBusinessLayerEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -123,8 +120,7 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 						Init();
 
 					eventSinkHelper = new _IBusinessLayerEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_RoutingChangedDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -174,12 +170,11 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 			}
 		}
 
-		public new  event _IBusinessLayerEvents_SampleRateMismatchEventHandler SampleRateMismatch
+		public event _IBusinessLayerEvents_SampleRateMismatchEventHandler SampleRateMismatch
 		{
 			add 
 			{
 			_IBusinessLayerEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -188,8 +183,7 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 						Init();
 
 					eventSinkHelper = new _IBusinessLayerEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_SampleRateMismatchDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -239,12 +233,11 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 			}
 		}
 
-		public new  event _IBusinessLayerEvents_MidiDeviceChangeEventHandler MidiDeviceChange
+		public event _IBusinessLayerEvents_MidiDeviceChangeEventHandler MidiDeviceChange
 		{
 			add 
 			{
 			_IBusinessLayerEvents_SinkHelper eventSinkHelper;
-			IConnectionPoint cp;
 			int nCookie;
 				System.Threading.Monitor.Enter(this);
 				try
@@ -253,8 +246,7 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 						Init();
 
 					eventSinkHelper = new _IBusinessLayerEvents_SinkHelper();
-					cp = m_ConnectionPoint; 
-					cp.Advise(eventSinkHelper, out nCookie);
+					m_ConnectionPoint.Advise(eventSinkHelper, out nCookie);
 					eventSinkHelper.m_dwCookie = nCookie;
 					eventSinkHelper.m_MidiDeviceChangeDelegate = value;
 					m_aEventSinkHelpers.Add(eventSinkHelper);
@@ -317,7 +309,7 @@ internal sealed partial class _IBusinessLayerEvents_EventProvider : _IBusinessLa
 		/// <summary>
 		/// Performs finalization immediately and suppresses the later finalizer run.
 		/// </summary>
-		public new void Dispose()
+		public void Dispose()
 		{
 			this.Finalize( );
 		 System.GC.SuppressFinalize( this );
