@@ -79,7 +79,6 @@ namespace RednetControl
         public static FtpState Upload(string SrcFile, string DstFile)
         {
 
-            string srcFile = SrcFile;
             Uri targetUri = new Uri(DstFile);
 
             FtpState state = new FtpState();
@@ -91,7 +90,7 @@ namespace RednetControl
             // Store the request in the object that we pass into the
             // asynchronous operations.
             state.Request = request;
-            state.FileName = srcFile;
+            state.FileName = SrcFile;
 
             request.BeginGetRequestStream(new AsyncCallback(EndGetStreamCallback), state);
 

@@ -185,7 +185,7 @@ namespace RednetControl
 
             if (_FtpState != null)
             {
-                PercentProgress = (long)_FtpState.PercentWritten;
+                PercentProgress = _FtpState.PercentWritten;
                 Message = "Copying firmware to " + DeviceName;
                 CompletedStep = ((_FtpState.Status == FtpState.FtpStatus.Completed) ||
                                 (_FtpState.Status == FtpState.FtpStatus.Failed));

@@ -964,7 +964,7 @@ namespace RednetControl
                 }
             }
 
-            return (has_tx_or_rx == 0) ? false : true;
+            return has_tx_or_rx != 0;
         }
 
         /// <summary>
@@ -1341,7 +1341,7 @@ namespace RednetControl
             if (timer == null)
             {
                 timer = new DispatcherTimer();
-                timer.Tick += new EventHandler(handler);
+                timer.Tick += handler;
             }
             else
             {
@@ -1506,7 +1506,6 @@ namespace RednetControl
                 return; // nothing to do
             }
 
-            int stack_size = this.DeviceContainerStack.Children.Count;
             foreach (UIElement device_uie in DeviceContainerStack.Children)
             {
                 DeviceControl dc = device_uie as DeviceControl;
@@ -1954,8 +1953,7 @@ namespace RednetControl
                 if (samplerate != SampleRateHz)
                 {
                     int has_io = 0;
-                    string dummy = "";
-                    _UserBus.IOChangesAtFS(SampleRateHz, ref has_io, dummy);
+                    _UserBus.IOChangesAtFS(SampleRateHz, ref has_io, "");
                     // A non-zero has_io means the new rate changes channel counts on some device,
                     // which swaps in the stronger warning.
                     if (has_io != 0)
@@ -2601,9 +2599,8 @@ namespace RednetControl
 
         static void EnumVisual(System.Windows.Media.Visual vis, int level, System.Windows.Point origin)
         {
-            Object o = vis;
             string obname, obtype;
-            bool interesting = InterestingObject(o, out obname, out obtype);
+            bool interesting = InterestingObject(vis, out obname, out obtype);
             
             // The indent is two spaces plus one per tree level, and positions are printed relative
             // to origin.
@@ -2616,8 +2613,8 @@ namespace RednetControl
 
             if (interesting == true)
             {
-                UIElement uie = o as UIElement;
-                bool visible = !(uie.Visibility != System.Windows.Visibility.Visible);
+                UIElement uie = vis as UIElement;
+                bool visible = (uie.Visibility == System.Windows.Visibility.Visible);
                 System.Windows.Point pos = uie.PointToScreen(new System.Windows.Point(0.0, 0.0));
 
                 System.Console.WriteLine("od[{3}]: {0}{1} -- {2}[{6}+{4} x {7}+{5}].{8}",

@@ -101,8 +101,7 @@ namespace RednetControl.RegistryAccess
         {
             // Stored as 1 or 0. Reading treats any nonzero DWORD as true.
             uint val = (uint)(BoolValue ? 1 : 0);
-            bool success = SetRegDWORD(KeyPath, Keyname, val);
-            return success;
+            return SetRegDWORD(KeyPath, Keyname, val);
         }
 
         public static bool GetRegBOOL(string KeyPath, string Keyname, out bool BoolValue)
