@@ -97,7 +97,7 @@ namespace RedNetBusinessLayerLib
         [DispId(24)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIIP
         public virtual extern void GetActiveMidiIp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortName);
         [DispId(25)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIOP
-        public virtual extern void GetActiveMidiOp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNamePortName);
+        public virtual extern void GetActiveMidiOp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortName);
         [DispId(26)]  // DISPID_BUSINESSLAYER_SETACTIVEMIDIIP
         public virtual extern void SetActiveMidiIp([In, MarshalAs(UnmanagedType.BStr)] System.String PortName);
         [DispId(27)]  // DISPID_BUSINESSLAYER_SETACTIVEMIDIOP
@@ -115,9 +115,9 @@ namespace RedNetBusinessLayerLib
         [DispId(33)]  // DISPID_BUSINESSLAYER_SETMIDIOPTRANSLATOR
         public virtual extern void SetMidiOpTranslator([In, MarshalAs(UnmanagedType.BStr)] System.String TranslatorName);
         [DispId(34)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIIPTRANSLATOR
-        public virtual extern void GetActiveMidiIpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNameTranslatorName);
+        public virtual extern void GetActiveMidiIpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pTranslatorName);
         [DispId(35)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIOPTRANSLATOR
-        public virtual extern void GetActiveMidiOpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNameTranslatorName);
+        public virtual extern void GetActiveMidiOpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pTranslatorName);
         [DispId(36)]  // DISPID_BUSINESSLAYER_SETDYNAMICMODEPARAMETER
         public virtual extern void SetDynamicModeParameter([In, MarshalAs(UnmanagedType.BStr)] System.String ParameterName, [In] System.Int32 Value);
         /// <summary>

@@ -90,7 +90,7 @@ namespace RedNetBusinessLayerLib
         [DispId(24)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIIP
         void GetActiveMidiIp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortName);
         [DispId(25)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIOP
-        void GetActiveMidiOp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNamePortName);
+        void GetActiveMidiOp([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortName);
         /// <summary>
         /// PortName takes the form of a name from GetMidiIpByIndex.
         /// </summary>
@@ -114,9 +114,9 @@ namespace RedNetBusinessLayerLib
         [DispId(33)]  // DISPID_BUSINESSLAYER_SETMIDIOPTRANSLATOR
         void SetMidiOpTranslator([In, MarshalAs(UnmanagedType.BStr)] System.String TranslatorName);
         [DispId(34)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIIPTRANSLATOR
-        void GetActiveMidiIpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNameTranslatorName);
+        void GetActiveMidiIpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pTranslatorName);
         [DispId(35)]  // DISPID_BUSINESSLAYER_GETACTIVEMIDIOPTRANSLATOR
-        void GetActiveMidiOpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pPortNameTranslatorName);
+        void GetActiveMidiOpTranslator([Out, MarshalAs(UnmanagedType.BStr)] out System.String pTranslatorName);
         [DispId(36)]  // DISPID_BUSINESSLAYER_SETDYNAMICMODEPARAMETER
         void SetDynamicModeParameter([In, MarshalAs(UnmanagedType.BStr)] System.String ParameterName, [In] System.Int32 Value);
     }
