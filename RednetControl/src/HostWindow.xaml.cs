@@ -165,7 +165,7 @@ namespace RednetControl
                 }
         }
 
-        private void OnMultipleFirmwareUpdone()
+        private void OnMultipleFirmwareUpdateDone()
         {
             // Reboots are held back until the whole batch has been updated, then done together
             // here.
@@ -2348,11 +2348,11 @@ namespace RednetControl
                 }
             }
 
-            MultipleUpdateDoneDelegate update_done_delegate = new MultipleUpdateDoneDelegate(OnMultipleFirmwareUpdone);
+            MultipleUpdateDoneDelegate update_done_delegate = new MultipleUpdateDoneDelegate(OnMultipleFirmwareUpdateDone);
             MultiFirmwareUpdateWindow dlg = new MultiFirmwareUpdateWindow(update_done_delegate) { DevicesToUpdate = UpdateDeviceList };
             dlg.Owner = this;
 
-            // Set before the modal update window opens and cleared by OnMultipleFirmwareUpdone.
+            // Set before the modal update window opens and cleared by OnMultipleFirmwareUpdateDone.
             // While it is set, the mismatch timer shows no dialog.
             FirmwareUpdateInProgress = true;
 
